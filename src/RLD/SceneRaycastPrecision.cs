@@ -1,0 +1,11 @@
+namespace RLD
+{
+    /// <summary>
+    /// Chooses how closely scene raycasts follow an object's shape.
+    /// </summary>
+    public enum SceneRaycastPrecision
+    {
+        BestFit,
+        Box,
+    }
+}

@@ -1,0 +1,5 @@
+namespace RLD
+{
+    // Event handler for IUndoRedoAction completion
+    public delegate void UndoEndHandler(IUndoRedoAction action);
+}

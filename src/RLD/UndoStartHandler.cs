@@ -1,0 +1,5 @@
+namespace RLD
+{
+    // Event handler for IUndoRedoAction starting
+    public delegate void UndoStartHandler(IUndoRedoAction action);
+}
