@@ -617,6 +617,7 @@ public class CLR_Bot : CLR_Entity
 
         myData.RealTime = Time.realtimeSinceStartup;
         myData.SimuTime = RealPhysicsTime;
+        myData.Rot = transform.eulerAngles;
 
         MSG_Manager.AddToBuffer(ref offset, _SendBuf, myData.RealTime);
         MSG_Manager.AddToBuffer(ref offset, _SendBuf, myData.SimuTime);

@@ -65,15 +65,14 @@ namespace UnityEngine
             {
                 float m02 = 2 * (x * z + w * y), m12 = 2 * (y * z - w * x), m22 = 1 - 2 * (x * x + y * y);
                 float m10 = 2 * (x * y + w * z), m11 = 1 - 2 * (x * x + z * z);
-                Vector3 rad = new Vector3(MathF.Asin(Math.Clamp(-m12, -1, 1)), MathF.Atan2(m02, m22), MathF.Atan2(m10, m11));
+                Vector3 rad = new Vector3(MathF.Atan2(-m12, MathF.Sqrt(m02 * m02 + m22 * m22)), MathF.Atan2(m02, m22), MathF.Atan2(m10, m11));
                 return new Vector3(Deg(rad.x), Deg(rad.y), Deg(rad.z));
             }
         }
 
         static float Deg(float rad)
         {
-            float d = MathF.Round(rad / Mathf.Deg2Rad, 4) % 360;
-            return d < 0 ? d + 360 : d;
+            return (MathF.Round(rad / Mathf.Deg2Rad, 4) % 360 + 360) % 360;
         }
 
         internal static Quaternion Inverse(Quaternion q) { return From(N.Quaternion.Inverse(q.Num)); }
