@@ -26,6 +26,7 @@ internal class CLR_EnvEntity //环境类物体，如：门，信号
         mMeshName = Mesh;
         mEntityID = ID;
         mMyGO = go;
+        CLR.MSG.MSG_Manager.AddMsgHandler(MSG_Manager_ReceiveMsgEvent);
     }
 
     public string MeshName

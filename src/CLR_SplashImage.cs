@@ -10,6 +10,7 @@ public class CLR_SplashImage : MonoBehaviour
     // Use this for initialization
     void Start()
     {
+        FindAllGOs(transform);
     }
 
     //查找节点

@@ -37,8 +37,8 @@ sealed class Sim : IDisposable
     {
         Transform t = Root.transform;
         foreach (string name in path.Split('/'))
-            t = t.Find(name);
-        return t.gameObject;
+            t = t?.Find(name);
+        return t?.gameObject;
     }
 
     public T Get<T>(string path) { return Find(path).GetComponent<T>(); }
