@@ -32,7 +32,6 @@ namespace UnityEngine
         public Transform transform { get { return gameObject.transform; } }
 
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
 
         internal Component Copy() { return (Component)MemberwiseClone(); }
     }
