@@ -86,7 +86,7 @@ public class RobotTests
         Quaternion turn = Quaternion.Euler(new Vector3(0, 90, 0));
         sim.Send(6000, 0x3d, true, new Vector3(1, 0, 2), new Vector4(turn.x, turn.y, turn.z, turn.w));
         sim.Send(4010, 0xcc, new Vector3(5, 1, 5), new Vector4(0, 0, 0, 1), new Vector3(2, 3, 4));
-        sim.Until(() => Float(sim.Latest(6000, 0x3e), 1) != 0);
+        sim.Until(() => Float(sim.Latest(6000, 0x3e), 1) == -0.1f && sim.Find("AP_Pic").transform.localScale.x == 2);
 
         Assert.Equal(Payload(true, new Vector3(-0.1f, 0, 0.2f), new Vector4(turn.x, -turn.y, -turn.z, turn.w)), sim.Latest(6000, 0x3e));
         Assert.Equal(90, sim.Find("Bot").transform.eulerAngles.y, 3);

@@ -109,5 +109,5 @@ sealed class Sim : IDisposable
     }
 
     public static short Short(byte[] b, int offset) { return b == null ? short.MinValue : BitConverter.ToInt16(b, offset); }
-    public static float Float(byte[] b, int offset) { return BitConverter.ToSingle(b, offset); }
+    public static float Float(byte[] b, int offset) { return b == null ? float.NaN : BitConverter.ToSingle(b, offset); }
 }
