@@ -64,13 +64,13 @@ namespace UnityEngine
 
         public byte[] EncodeToJPG(int quality)
         {
-            using SKBitmap bmp = new SKBitmap(width, height);
-            for (int j = 0; j < height; j++)
-                for (int i = 0; i < width; i++)
-                {
-                    Color c = pixels[j * width + i];
-                    bmp.SetPixel(i, height - 1 - j, new SKColor(Byte(c.r), Byte(c.g), Byte(c.b), Byte(c.a)));
-                }
+            SKColor[] rows = new SKColor[pixels.Length];
+            for (int i = 0; i < pixels.Length; i++)
+            {
+                Color c = pixels[i];
+                rows[(height - 1 - i / width) * width + i % width] = new SKColor(Byte(c.r), Byte(c.g), Byte(c.b), Byte(c.a));
+            }
+            using SKBitmap bmp = new SKBitmap(width, height) { Pixels = rows };
             using SKData data = bmp.Encode(SKEncodedImageFormat.Jpeg, quality);
             return data.ToArray();
         }
@@ -156,7 +156,7 @@ namespace UnityEngine
         public static AssetBundle LoadFromFile(string path)
         {
             if (!File.Exists(path)) return null;
-            return new AssetBundle { name = Path.GetFileName(path), assets = File.ReadAllLines(path) };
+            return new AssetBundle { assets = File.ReadAllLines(path) };
         }
 
         public Object LoadAsset(string name, Type type)
