@@ -601,6 +601,7 @@ public class CLR_Bot : CLR_Entity
         MSG_Manager.AddToBuffer(ref offset, _SendBuf, (Byte)myData.CSR.y);
         MSG_Manager.AddToBuffer(ref offset, _SendBuf, (Byte)myData.CSR.z);
 
+        myData.Rot = transform.eulerAngles;
         MSG_Manager.AddToBuffer(ref offset, _SendBuf, (Int16)myData.Rot.x);
         MSG_Manager.AddToBuffer(ref offset, _SendBuf, (Int16)myData.Rot.y);
         MSG_Manager.AddToBuffer(ref offset, _SendBuf, (Int16)myData.Rot.z);
@@ -617,7 +618,6 @@ public class CLR_Bot : CLR_Entity
 
         myData.RealTime = Time.realtimeSinceStartup;
         myData.SimuTime = RealPhysicsTime;
-        myData.Rot = transform.eulerAngles;
 
         MSG_Manager.AddToBuffer(ref offset, _SendBuf, myData.RealTime);
         MSG_Manager.AddToBuffer(ref offset, _SendBuf, myData.SimuTime);

@@ -164,7 +164,7 @@ namespace CLR.MSG
                     new Thread(() => Read(client)) { IsBackground = true }.Start();
                 }
             }
-            catch (Exception e) when (e is SocketException || e is ObjectDisposedException)
+            catch (Exception e) when (e is SocketException || e is ObjectDisposedException || e is InvalidOperationException)
             {
                 // the listener was stopped
             }

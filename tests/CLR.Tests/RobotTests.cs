@@ -42,11 +42,11 @@ public class RobotTests
         Assert.Equal(0.03f, Float(report, 44), 4);          // left colour sensor in the controller's frame
         Assert.Equal(0.07f, Float(report, 52), 4);
 
-        int tick = BitConverter.ToInt32(report, 0);
         sim.Find("Bot").transform.eulerAngles = new Vector3(0, 30, 0);
-        sim.Until(() => Short(sim.Latest(6000, 0x83), 18) == 30);
+        sim.Until(() => sim.Latest(6000, 0x83) != report);
         byte[] later = sim.Latest(6000, 0x83);
-        Assert.Equal((BitConverter.ToInt32(later, 0) - tick) * 0.02f, Float(later, 40) - Float(report, 40), 3);
+        Assert.Equal(30, Short(later, 18));
+        Assert.Equal((Short(later, 0) - Short(report, 0)) * 0.02f, Float(later, 40) - Float(report, 40), 3);
     }
 
     [Fact]
