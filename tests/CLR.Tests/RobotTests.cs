@@ -53,11 +53,11 @@ public class RobotTests
     public void DisplaySettings_AreEchoedAndTheLaserStripIsDrawn()
     {
         using Sim sim = new Sim();
-        byte[] settings = Payload(true, 0.1f, 0.2f, 0.3f, 0.05f, true, 0.5f, 0.6f, 0.25f, 0.25f);
-        sim.Send(6000, 0x85, true, 0.1f, 0.2f, 0.3f, 0.05f, true, 0.5f, 0.6f, 0.25f, 0.25f);
+        object[] settings = { true, 0.1f, 0.2f, 0.3f, 0.05f, true, 0.5f, 0.6f, 0.25f, 0.25f };
+        sim.Send(6000, 0x85, settings);
         sim.Until(() => sim.Latest(6000, 0x86)?[0] == 1);
 
-        Assert.Equal(settings, sim.Latest(6000, 0x86));
+        Assert.Equal(Payload(settings), sim.Latest(6000, 0x86));
         Color[] strip = sim.Find("Bot").GetComponent<CLR_Bot>().laserTex.GetPixels();
         byte[] report = sim.Latest(6000, 0x83);
         Assert.Equal(255 / 256f, strip[0].r);
