@@ -52,7 +52,7 @@ public class CLR_Bot : CLR_Entity
 
     public static float RealPhysicsTime;
 
-    Vector3 USL_Pos = new Vector3(-0.45f, 0.33f, 0.64f);
+    Vector3 USL_Pos = new Vector3(-0.045f, 0.33f, 0.64f);
     Vector3 USF_Pos = new Vector3(0f, 0.33f, 0.8f);
     Vector3 USR_Pos = new Vector3(0.045f, 0.33f, 0.64f);
 

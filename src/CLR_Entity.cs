@@ -121,11 +121,12 @@ public class CLR_Entity : MonoBehaviour
 
         if (!Physics.autoSimulation)
         {
+            offset = 0;
             MSG_Manager.AddToBuffer(ref offset, _SendBuf, RDS_Pos);
             MSG_Manager.AddToBuffer(ref offset, _SendBuf, RDS_Quaternion);
             MSG_Manager.AddToBuffer(ref offset, _SendBuf, To_RDS_Scale(transform.localScale));
 
-            MSG_Manager.AddMSG(mEntityID, 0x3e, _SendBuf, offset, true);
+            MSG_Manager.AddMSG(mEntityID, 0xcc, _SendBuf, offset, true);
         }
     }
 

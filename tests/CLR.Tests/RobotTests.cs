@@ -46,6 +46,7 @@ public class RobotTests
         sim.Until(() => sim.Latest(6000, 0x83) != report);
         byte[] later = sim.Latest(6000, 0x83);
         Assert.Equal(30, Short(later, 18));
+        Assert.Equal(39, Short(later, 24));                 // left fan: its 129-degree ray from 0.58 before the Wall
         Assert.Equal((Short(later, 0) - Short(report, 0)) * 0.02f, Float(later, 40) - Float(report, 40), 3);
     }
 
@@ -93,6 +94,12 @@ public class RobotTests
         Transform pic = sim.Find("AP_Pic").transform;
         Assert.Equal(new Vector3(5, 1, 5), pic.position);
         Assert.Equal(new Vector3(2, 3, 4), pic.localScale);
+
+        // While the controller steps the physics, each entity also reports its scale, in a 0xcc.
+        Physics.autoSimulation = false;
+        try { sim.Until(() => sim.Latest(4010, 0xcc) != null); }
+        finally { Physics.autoSimulation = true; }
+        Assert.Equal(Payload(new Vector3(-0.5f, 0.1f, 0.5f), new Vector4(0, -0f, -0f, 1), new Vector3(20, 30, 40)), sim.Latest(4010, 0xcc));
 
         sim.Send(6000, 0x3d, false, new Vector3(1, 0, 2), new Vector4(0, 0, 0, 1));
         sim.Until(() => !sim.Find("Bot").activeSelf);
