@@ -150,11 +150,11 @@ internal class CLR_EnvEntity //环境类物体，如：门，信号
     //如果有子对象，就膝盖所有子对象
     void SetColor_inner()
     {
-        // Writing sharedMaterial changes every renderer that shares this material, not only this
-        // object.
+        // Writing material gives this renderer its own copy, so objects sharing the material keep
+        // their colour.
         Renderer rd = mMyGO.GetComponent<Renderer>();
         if (rd != null)
-            rd.sharedMaterial.color = CurColor;
+            rd.material.color = CurColor;
         else //如果自己没有Renderer, 就试试孩子的
         {
             // Only direct children are searched, not deeper descendants.
@@ -165,7 +165,7 @@ internal class CLR_EnvEntity //环境类物体，如：门，信号
                 {
                     rd = (childTr.gameObject).GetComponent<Renderer>();
                     if (rd != null)
-                        rd.sharedMaterial.color = CurColor;
+                        rd.material.color = CurColor;
                 }
             }
         }

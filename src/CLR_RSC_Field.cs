@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 //攘擾場
@@ -7,6 +8,7 @@ internal class CLR_RSC_Field : CLR_Entity //6020+FieldID_Off
     Material Mat_Background = null; //一大片白背景
     GameObject GO_Background = null; //一大片白背景
     GameObject GO_Cube = null;
+    List<GameObject> Blocks = new List<GameObject>(); // the copies of the last setup
 
     public int FieldID_Off = 0;
 
@@ -100,10 +102,17 @@ internal class CLR_RSC_Field : CLR_Entity //6020+FieldID_Off
         if (objNum < 0 || objNum > msg.Length - offset)
             return -1;
         int index = 0;
+        // A new setup replaces the blocks of the last one.
+        foreach (GameObject old in Blocks)
+            GameObject.Destroy(old);
+        Blocks.Clear();
         for (int i = 0; i < objNum; i++)
         {
-            // Every block is a copy of the template cube, placed under the same parent.
+            // Every block is a copy of the template cube, placed under the same parent. The copy is
+            // shown even when the template is already hidden by an earlier setup.
             GameObject go = GameObject.Instantiate(GO_Cube);
+            go.SetActive(true);
+            Blocks.Add(go);
 
             go.transform.parent = GO_Cube.transform.parent; //放到Ground下
             go.transform.localPosition = CLR.MSG.MSG_Manager.ReadVector3D(msg, ref offset);

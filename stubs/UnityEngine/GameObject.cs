@@ -16,13 +16,14 @@ namespace UnityEngine
             return (T)(Object)(original as GameObject).Clone();
         }
 
-        // Takes a GameObject and its children out of the scene at once.
+        // Takes a GameObject and its children out of the scene, and off their parents, at once.
         public static void Destroy(Object obj)
         {
             GameObject go = obj as GameObject;
             GameObject.live.Remove(go);
-            for (int i = 0; i < go.transform.childCount; i++)
-                Destroy(go.transform.GetChild(i).gameObject);
+            foreach (Transform child in go.transform.Children())
+                Destroy(child.gameObject);
+            go.transform.parent = null;
         }
     }
 

@@ -18,7 +18,14 @@ namespace UnityEngine
     {
         public bool enabled = true;
         public Material sharedMaterial;
-        public Material material { get { return sharedMaterial; } set { sharedMaterial = value; } }
+        Material own;
+
+        // The first read gives this renderer its own copy of the shared material, as Unity does.
+        public Material material
+        {
+            get { if (own != sharedMaterial) own = sharedMaterial = new Material(sharedMaterial); return own; }
+            set { own = sharedMaterial = value; }
+        }
     }
 
     public class MeshRenderer : Renderer

@@ -111,6 +111,12 @@ public class SceneTests
         Assert.Equal(new Color(0, 0, 1), sim.Get<Renderer>("RSC_Field/Ground/RSC_Cube1").sharedMaterial.color);
         Assert.False(sim.Find("RSC_Field/Ground/RSC_Cube").activeSelf);
         Assert.Equal(Color.white, sim.Get<Renderer>("RSC_Field/Ground/RSC_Cube").sharedMaterial.color);
+
+        // A second setup replaces the blocks with new ones, shown though the template is hidden.
+        sim.Send(6020, 0x70, Terrain("RSC_Grass", "rsc_terrain"));
+        sim.Until(() => sim.Find("RSC_Field/Ground/RSC_Cube0") != block.gameObject);
+        Assert.Equal(3, sim.Find("RSC_Field/Ground").transform.childCount);
+        Assert.True(sim.Find("RSC_Field/Ground/RSC_Cube1").activeSelf);
     }
 
     [Fact]
@@ -140,13 +146,15 @@ public class SceneTests
         Assert.False(signal.activeSelf);
         Assert.Equal(new Vector3(1, 2, 3), signal.transform.position);
 
-        Material lamp = signal.GetComponent<Renderer>().sharedMaterial;
+        Renderer lamp = signal.GetComponent<Renderer>();
+        Material shared = lamp.sharedMaterial;
         sim.Send(2000, 0x40, 1, true, new Vector3(0, 0, 1), new Vector3(0.5f, 0.5f, 0.5f));
-        sim.Until(() => lamp.color.Equals(new Color(0, 0, 1)));
+        sim.Until(() => lamp.sharedMaterial.color.Equals(new Color(0, 0, 1)));
         sim.Send(2000, 0x40, 0, false);
-        sim.Until(() => lamp.color.Equals(new Color(0.5f, 0.5f, 0.5f)));
+        sim.Until(() => lamp.sharedMaterial.color.Equals(new Color(0.5f, 0.5f, 0.5f)));
         sim.Send(2000, 0x40, 1, false);
-        sim.Until(() => lamp.color.Equals(new Color(0, 0, 1)));
+        sim.Until(() => lamp.sharedMaterial.color.Equals(new Color(0, 0, 1)));
+        Assert.Equal(Color.white, shared.color);    // other objects with the material keep their colour
     }
 
     [Fact]
