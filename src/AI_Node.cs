@@ -91,14 +91,15 @@ public class AI_Node
             {
                 return;
             }
+            // A non-integer field throws here, before anything is set, and the node stays unchanged.
+            for (int i = 1; i < subStrs.Length; i++)
+                Convert.ToInt32(subStrs[i]);
             Name = subStrs[0];
 
             //处理输入
             int index = 1;
             for (int i = 0; i < SensorNum; i++)
             {
-                // A non-integer field throws part-way, so earlier sensors may already have new
-                // values; the exception is only logged.
                 Sensors[i].Min = Convert.ToInt32(subStrs[index]);
                 Sensors[i].Max = Convert.ToInt32(subStrs[index + 1]);
                 index += 2;
