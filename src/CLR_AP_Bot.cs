@@ -15,11 +15,11 @@ public class CLR_AP_Bot : CLR_Entity
     private int Disp_LED;
     protected override int ReceiveMSG(byte[] msg, ref int msgCmdID)
     {
-        int startIdx = base.ReceiveMSG(msg, ref msgCmdID);
-        if (startIdx <= 0) return startIdx;
+        int rst = base.ReceiveMSG(msg, ref msgCmdID);
+        if (rst <= 0) return rst;
 
-        // Only command 130 drives the car; other commands return the base start index untouched.
-        if (msgCmdID != 130) return startIdx;
+        // Only command 130 drives the car; other commands return the base result untouched.
+        if (msgCmdID != 130) return rst;
 
         // Payload fields start at byte 12 and are read in this order: reset, left speed, right
         // speed, LED state, brake.
@@ -41,8 +41,7 @@ public class CLR_AP_Bot : CLR_Entity
             SetLED(1, iLED);
         }
 
-        // A handled command returns 0, unlike the unhandled paths, which return the base start
-        // index.
+        // A handled command returns 0, unlike the unhandled paths, which return the base result.
         return 0;
     }
 
@@ -59,8 +58,8 @@ public class CLR_AP_Bot : CLR_Entity
 
     private void MSG_Manager_ReceiveMsgEvent(byte[] msg)
     {
-        int startIdx = 0;
-        ReceiveMSG(msg, ref startIdx);
+        int CmdID = 0;
+        ReceiveMSG(msg, ref CmdID);
     }
 
     void FixedUpdate()

@@ -13,8 +13,8 @@ public class CLR_AP_Cam : CLR_Entity
 
     private void MSG_Manager_ReceiveMsgEvent(byte[] msg)
     {
-        int startIdx = 0;
-        ReceiveMSG(msg, ref startIdx);
+        int CmdID = 0;
+        ReceiveMSG(msg, ref CmdID);
     }
 
     void Update()

@@ -13,11 +13,11 @@ class CLR_AP_Pic : CLR_Entity
 
     protected override int ReceiveMSG(byte[] msg, ref int msgCmdID)
     {
-        int startIdx = base.ReceiveMSG(msg, ref msgCmdID);
-        if (startIdx <= 0) return startIdx;
+        int rst = base.ReceiveMSG(msg, ref msgCmdID);
+        if (rst <= 0) return rst;
 
-        // Only command 110 switches the picture; other commands return the base start index.
-        if (msgCmdID != 110) return startIdx;
+        // Only command 110 switches the picture; other commands return the base result.
+        if (msgCmdID != 110) return rst;
 
         // Reads two shorts from byte 12: language (0 English, 1 Chinese), then picture (0 FS, 1
         // F1P, 2 F1S).
@@ -60,8 +60,8 @@ class CLR_AP_Pic : CLR_Entity
             }
         }
 
-        // Unlike the bot, a handled command still returns the base start index.
-        return startIdx;
+        // Unlike the bot, a handled command still returns the base result.
+        return rst;
     }
 
     private void FixedUpdate()
@@ -71,8 +71,8 @@ class CLR_AP_Pic : CLR_Entity
 
     private void MSG_Manager_ReceiveMsgEvent(byte[] msg)
     {
-        int startIdx = 0;
-        ReceiveMSG(msg, ref startIdx);
+        int CmdID = 0;
+        ReceiveMSG(msg, ref CmdID);
     }
 
     // Use this for initialization

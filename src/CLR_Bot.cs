@@ -317,8 +317,8 @@ public class CLR_Bot : CLR_Entity
 
     private void MSG_Manager_ReceiveMsgEvent(byte[] msg)
     {
-        int indOfset = 0;
-        ReceiveMSG(msg, ref indOfset);
+        int CmdID = 0;
+        ReceiveMSG(msg, ref CmdID);
     }
 
     public Transform GetFwCamTr()
