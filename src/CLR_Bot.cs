@@ -482,7 +482,7 @@ public class CLR_Bot : CLR_Entity
                 {
                     try
                     {
-                        float red = (float)myData.LaserData[j] / 256.0f;
+                        float red = myData.LaserData[j] / 256.0f;
                         colors[180 * i + j] =  new Color(red, red, red);
                     }
                     catch (Exception e)

@@ -39,7 +39,7 @@ public class CLR_Entity : MonoBehaviour
             bool bActive = MSG_Manager.ReadBool(msg, ref offset);
             gameObject.SetActive(bActive);
 
-            Vector3 pos = (Vector3)MSG_Manager.ReadVector3D(msg, ref offset);
+            Vector3 pos = MSG_Manager.ReadVector3D(msg, ref offset);
             transform.position = pos;
 
             Vector4 dir = MSG_Manager.ReadVector4D(msg, ref offset);
@@ -50,13 +50,13 @@ public class CLR_Entity : MonoBehaviour
         if (msgCmdID == 0xcc)
         {
 
-            Vector3 pos = (Vector3)MSG_Manager.ReadVector3D(msg, ref offset);
+            Vector3 pos = MSG_Manager.ReadVector3D(msg, ref offset);
             transform.position = pos;
 
             Vector4 dir = MSG_Manager.ReadVector4D(msg, ref offset);
             transform.rotation = new Quaternion(dir.x, dir.y, dir.z, dir.w);
 
-            Vector3 scale = (Vector3)MSG_Manager.ReadVector3D(msg, ref offset);
+            Vector3 scale = MSG_Manager.ReadVector3D(msg, ref offset);
             transform.localScale = scale;
 
         }
@@ -102,8 +102,7 @@ public class CLR_Entity : MonoBehaviour
     public static Vector3 To_RDS_Scale(Vector3 sc)
     {
         // Scale goes the opposite way to position and is multiplied by 10, so 1 becomes 10.
-        Vector4 vsc = new Vector4(sc.x, sc.y, sc.z) * 10.0f;
-        return vsc;
+        return sc * 10.0f;
     }
 
     protected virtual void SendMSG()

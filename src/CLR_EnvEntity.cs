@@ -83,8 +83,8 @@ internal class CLR_EnvEntity //环境类物体，如：门，信号
             Vector3 pos = CLR.MSG.MSG_Manager.ReadVector3D(msg, ref offset);
             mMyGO.transform.position = pos;
 
-            Vector4 Quaternion = CLR.MSG.MSG_Manager.ReadVector4D(msg, ref offset);
-            mMyGO.transform.rotation = new Quaternion(Quaternion.x, Quaternion.y, Quaternion.z, Quaternion.w);
+            Vector4 dir = CLR.MSG.MSG_Manager.ReadVector4D(msg, ref offset);
+            mMyGO.transform.rotation = new Quaternion(dir.x, dir.y, dir.z, dir.w);
 
             return 0;
         }
@@ -163,7 +163,7 @@ internal class CLR_EnvEntity //环境类物体，如：门，信号
                 Transform childTr = mMyGO.transform.GetChild(i);
                 if (childTr != null)
                 {
-                    rd = (childTr.gameObject).GetComponent<Renderer>();
+                    rd = childTr.gameObject.GetComponent<Renderer>();
                     if (rd != null)
                         rd.material.color = CurColor;
                 }

@@ -91,8 +91,7 @@ internal class CLR_RSC_Field : CLR_Entity //6020+FieldID_Off
         Mat_Background = (Material)asset.LoadAsset(MatName, typeof(Material));
         if (Mat_Background != null)
         {
-            GameObject GO_Tmp = GO_Background;
-            Renderer rd = GO_Tmp.GetComponent<Renderer>();
+            Renderer rd = GO_Background.GetComponent<Renderer>();
             rd.sharedMaterial = Mat_Background;
         }
 

@@ -35,11 +35,9 @@ namespace UnityEngine
     public struct Vector4
     {
         public float x, y, z, w;
-        public Vector4(float x, float y, float z, float w = 0) { this.x = x; this.y = y; this.z = z; this.w = w; }
+        public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 
-        public static Vector4 operator *(Vector4 a, float d) { return new Vector4(a.x * d, a.y * d, a.z * d, a.w * d); }
         public static implicit operator Vector3(Vector4 v) { return new Vector3(v.x, v.y, v.z); }
-        public static implicit operator Vector4(Vector3 v) { return new Vector4(v.x, v.y, v.z); }
     }
 
     public struct Quaternion
