@@ -34,7 +34,7 @@ public class CLR_Entity : MonoBehaviour
 
         int offset = 12;
 
-        if (msgCmdID == 0x3d)
+        if (msgCmdID == (int)MSG_ID.SET_POSE)
         {
             bool bActive = MSG_Manager.ReadBool(msg, ref offset);
             gameObject.SetActive(bActive);
@@ -116,7 +116,7 @@ public class CLR_Entity : MonoBehaviour
         MSG_Manager.AddToBuffer(ref offset, _SendBuf, RDS_Pos);
         MSG_Manager.AddToBuffer(ref offset, _SendBuf, RDS_Quaternion);
 
-        MSG_Manager.AddMSG(mEntityID, 0x3e, _SendBuf, offset, true);
+        MSG_Manager.AddMSG(mEntityID, (int)MSG_ID.CTRL_2_ENVOBJ, _SendBuf, offset, true);
 
         if (!Physics.autoSimulation)
         {
