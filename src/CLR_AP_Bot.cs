@@ -67,9 +67,9 @@ public class CLR_AP_Bot : CLR_Entity
         SendMSG();
     }
 
-    public void SetSpeed(float leftSpeed, float RightSpeed, bool bRrake = false)
+    public void SetSpeed(float leftSpeed, float RightSpeed, bool bBrake = false)
     {
-        CarController.SetSpeed(leftSpeed, RightSpeed, bRrake);
+        CarController.SetSpeed(leftSpeed, RightSpeed, bBrake);
     }
 
     public void SetLED(int id, int state)

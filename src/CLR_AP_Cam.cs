@@ -65,7 +65,7 @@ public class CLR_AP_Cam : CLR_Entity
     {
         // The active render texture is saved here and restored after encoding, so other rendering
         // is not affected.
-        RenderTexture cashe = RenderTexture.active;
+        RenderTexture cache = RenderTexture.active;
         RenderTexture.active = camera.targetTexture;
         camera.Render();
 
@@ -82,6 +82,6 @@ public class CLR_AP_Cam : CLR_Entity
         byte[] tmpBytes = CamImg.EncodeToJPG(100);
         // Command 120 carries the full-quality JPEG bytes for this frame.
         MSG_Manager.AddMSG(EntityID, 120, tmpBytes, tmpBytes.Length, true);
-        RenderTexture.active = cashe;
+        RenderTexture.active = cache;
     }
 }

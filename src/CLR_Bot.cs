@@ -240,7 +240,7 @@ public class CLR_Bot : CLR_Entity
         // before any early return.
         SetRenderer(transform, false);
 
-        Color[] rst = CS_Cam.Get_CS_Reading((int)mCompition);
+        Color[] rst = CS_Cam.Get_CS_Reading((int)mCompetition);
 
         SetRenderer(transform, true);
 
@@ -301,7 +301,7 @@ public class CLR_Bot : CLR_Entity
         Top_LED.SetState(state);
     }
 
-    MSG_AppID mCompition = MSG_AppID.KS2;
+    MSG_AppID mCompetition = MSG_AppID.KS2;
     bool bRescue = true;
 
     public void LED_SetOnColor(Color color)
@@ -468,7 +468,7 @@ public class CLR_Bot : CLR_Entity
         int w = Screen.width;
         int h = Screen.height;
 
-        GUIStyle lablestyle = new GUIStyle();
+        GUIStyle labelStyle = new GUIStyle();
 
         if (bShowLaser)
         {
@@ -498,12 +498,12 @@ public class CLR_Bot : CLR_Entity
 
             GUI.DrawTexture(new Rect(w * LaserPara.xMin, h * LaserPara.yMin, w * LaserPara.width, h * LaserPara.height), laserTex);
 
-            lablestyle = new GUIStyle();
-            lablestyle.alignment = TextAnchor.MiddleCenter;
-            lablestyle.fontSize = (int)(h * 2.4f / 100.0f);
-            lablestyle.normal.textColor = new Color(1, 1, 0, 1);
+            labelStyle = new GUIStyle();
+            labelStyle.alignment = TextAnchor.MiddleCenter;
+            labelStyle.fontSize = (int)(h * 2.4f / 100.0f);
+            labelStyle.normal.textColor = new Color(1, 1, 0, 1);
 
-            GUI.Label(new Rect(w * LaserPara.xMin, h * (LaserPara.yMin + LaserPara.height + 0.002f), w * LaserPara.width, h * 0.024f), "Laser Scanner", lablestyle);
+            GUI.Label(new Rect(w * LaserPara.xMin, h * (LaserPara.yMin + LaserPara.height + 0.002f), w * LaserPara.width, h * 0.024f), "Laser Scanner", labelStyle);
         }
 
     }
@@ -543,11 +543,11 @@ public class CLR_Bot : CLR_Entity
 
         // A JPEG frame goes out as message 0x84 only in these competition modes. It is read under
         // the camera's lock, and a null frame is skipped.
-        if (mCompition == MSG_AppID.RSU ||
-            mCompition == MSG_AppID.DCU ||
-                mCompition == MSG_AppID.DSU ||
-                mCompition == MSG_AppID.KCU ||
-                mCompition == MSG_AppID.KSU
+        if (mCompetition == MSG_AppID.RSU ||
+            mCompetition == MSG_AppID.DCU ||
+                mCompetition == MSG_AppID.DSU ||
+                mCompetition == MSG_AppID.KCU ||
+                mCompetition == MSG_AppID.KSU
             )
         {
             lock (JPG_Cam.jpg_Lock)
@@ -660,7 +660,7 @@ public class CLR_Bot : CLR_Entity
 
             // The competition id received here decides whether a camera JPEG is sent and whether
             // the camera is rendered. It stays in effect until the next 0x82 message.
-            mCompition = (MSG_AppID)MSG_Manager.ReadInt(msg, ref offset);
+            mCompetition = (MSG_AppID)MSG_Manager.ReadInt(msg, ref offset);
             bool bBrake = MSG_Manager.ReadBool(msg, ref offset);
             SetSpeed(leftSpeed, RightSpeed, bBrake);
             SetLED(0, Led);
@@ -711,11 +711,11 @@ public class CLR_Bot : CLR_Entity
         int w = Screen.width;
         int h = Screen.height;
 
-        if (mCompition == MSG_AppID.RSU ||
-            mCompition == MSG_AppID.DCU ||
-                mCompition == MSG_AppID.DSU ||
-                mCompition == MSG_AppID.KCU ||
-                mCompition == MSG_AppID.KSU ||
+        if (mCompetition == MSG_AppID.RSU ||
+            mCompetition == MSG_AppID.DCU ||
+                mCompetition == MSG_AppID.DSU ||
+                mCompetition == MSG_AppID.KCU ||
+                mCompetition == MSG_AppID.KSU ||
                 bShowFrontCam)
         {
             if (JPG_Cam != null)

@@ -89,10 +89,10 @@ public class CLR_WayPointEffect : MonoBehaviour
     //手机是这样，在相机上
     void OnGUI()
     {
-        float cc = Time.realtimeSinceStartup - RealTime;
+        float elapsed = Time.realtimeSinceStartup - RealTime;
         // The icon is shown for one second of real time after PlayWP, so it is not affected by
         // time scale.
-        if (cc < 1)
+        if (elapsed < 1)
         {
             if (Cam_MainCamera != null && curBot != null)
             {

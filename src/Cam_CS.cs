@@ -18,7 +18,7 @@ public class Cam_CS : MonoBehaviour
     // null; the active render texture is restored.
     internal static Texture2D RenderToTexture(Camera cam, Texture2D img)
     {
-        RenderTexture cashe = RenderTexture.active;
+        RenderTexture cache = RenderTexture.active;
         RenderTexture.active = cam.targetTexture;
         cam.Render();
 
@@ -26,7 +26,7 @@ public class Cam_CS : MonoBehaviour
             img = new Texture2D(cam.targetTexture.width, cam.targetTexture.height);
         img.ReadPixels(new Rect(0, 0, img.width, img.height), 0, 0);
         img.Apply();
-        RenderTexture.active = cashe;
+        RenderTexture.active = cache;
         return img;
     }
 }
