@@ -216,8 +216,8 @@ public class CLR_Bot : CLR_Entity
         if (tr == null || tr.gameObject == null)
             return;
 
-        MeshRenderer SmR = tr.gameObject.GetComponent<MeshRenderer>();
-        if (SmR != null) SmR.enabled = bVal;
+        MeshRenderer meshRenderer = tr.gameObject.GetComponent<MeshRenderer>();
+        if (meshRenderer != null) meshRenderer.enabled = bVal;
 
         if (tr.childCount == 0) return;
 

@@ -116,15 +116,15 @@ public class CLR_MainCam : CLR_Entity //1000
         int AxisWidth = 5;
         // Four bars of 5 pixels frame the viewport from outside; top and bottom are widened by 10
         // so they cover the corners.
-        Rect Box = new Rect(left - AxisWidth, up - AxisWidth, width + 2 * AxisWidth, AxisWidth);
-        Rect Box1 = new Rect(left - AxisWidth, down, width + 2 * AxisWidth, AxisWidth);
-        Rect Box2 = new Rect(left - AxisWidth, up, AxisWidth, height);
-        Rect Box3 = new Rect(right, up, AxisWidth, height);
+        Rect TopBar = new Rect(left - AxisWidth, up - AxisWidth, width + 2 * AxisWidth, AxisWidth);
+        Rect BottomBar = new Rect(left - AxisWidth, down, width + 2 * AxisWidth, AxisWidth);
+        Rect LeftBar = new Rect(left - AxisWidth, up, AxisWidth, height);
+        Rect RightBar = new Rect(right, up, AxisWidth, height);
 
-        GUI.DrawTexture(Box, Cam_Frame);
-        GUI.DrawTexture(Box1, Cam_Frame);
-        GUI.DrawTexture(Box2, Cam_Frame);
-        GUI.DrawTexture(Box3, Cam_Frame);
+        GUI.DrawTexture(TopBar, Cam_Frame);
+        GUI.DrawTexture(BottomBar, Cam_Frame);
+        GUI.DrawTexture(LeftBar, Cam_Frame);
+        GUI.DrawTexture(RightBar, Cam_Frame);
     }
 
     void OnGUI()

@@ -31,14 +31,14 @@ public class CarControl
         right = (right < -100) ? -100 : (right > 100) ? 100 : right;
         // Only the left joint is checked; if it is set, the right joint is assumed to be set too.
         if (leftWheelJoint == null) return;
-        float _motorSpeedConstant = 600000;
+        float c_MotorForce = 600000;
         float c_MotorSpeed = 8.0f;
         float leftConstant = 0.0f;
         float rightConstant = 0.0f;
         JointMotor motor = leftWheelJoint.motor;
         motor.targetVelocity = left * c_MotorSpeed + leftConstant;
         // A very large force lets the motor reach its target velocity almost at once.
-        motor.force = _motorSpeedConstant;
+        motor.force = c_MotorForce;
         if (left == 0)
         {
             motor.targetVelocity = 0;
@@ -53,7 +53,7 @@ public class CarControl
             motor.targetVelocity = 0;
         }
         motor.freeSpin = false;
-        motor.force = _motorSpeedConstant;
+        motor.force = c_MotorForce;
         rightWheelJoint.motor = motor;
 
         // The raw, unclamped inputs are tested, so the stop happens only on an exact zero request
